@@ -105,7 +105,7 @@ namespace AttendanceRealTimeUpdate
             // if 0  = end of day automatically with 23;59:00
 
             // in case of completing record got attd list modified update THoures
-            UpdateTotalHours(Id);
+            UpdateTotalHours(level == "header" ? Id : db.civ_EmpAttendanceList.Find(Id).EmpAttdIDFk);
 
         }
 

@@ -92,6 +92,22 @@ namespace AttendanceRealTimeUpdate.Tests
             Assert.Equal(DateTime.Parse(todayIn), Header(today).TimeIN);
             Assert.Equal(todayOut == null ? (DateTime?)null : DateTime.Parse(todayOut), Header(today).TimeOut);
         }
+
+        [Fact]
+        public void ClosingAnEarlierDetailRowRecountsItsOwnHeader()
+        {
+            AddHeader(7, "2024-03-06");
+            int yesterday = AddHeader(8, "2024-03-06");
+            Punch(8, 0, "2024-03-06 08:00:00", "2024-03-06 12:00:00", "2024-03-06 13:00:00");
+            AddHeader(8, "2024-03-07");
+
+            Assert.Equal("Record Save Successfully", Punch(8, 0, "2024-03-07 08:00:00"));
+
+            var header = Header(yesterday);
+            Assert.Equal(DateTime.Parse("2024-03-06 23:59:00"), Assert.Single(header.civ_EmpAttendanceList).TimeOut);
+            Assert.Equal(8m, header.Working_hours);
+            Assert.Equal(5.98m, header.OverTime);
+        }
         #endregion
 
         #region Hours
