@@ -135,15 +135,12 @@ namespace AttendanceRealTimeUpdate
                     string strSQl = "select * from (select top 2 row_number() OVER(ORDER BY Created_date desc) serial, * from civ_EmpAttendance where EmpIDFK = {0})data where serial = 2 and IsAvailable = 1";
                    
                     var AttInfoVacancyBefore = db.Database.SqlQuery<civ_EmpAttendance>(strSQl, item.IndRegID).FirstOrDefault();
-                    if (AttInfoVacancyBefore != null)
+                    if (AttInfoVacancyBefore != null && Attendanceinfo != null)
                     {
                         //get attd notok for previous Attid
                         int NotOKAttId = GetNotOKAttTrans(AttInfoVacancyBefore.Id);
                         if (NotOKAttId > 0)
                         {
-                            // Attendanceinfo is dereferenced here before its null check below, so
-                            // a punch with no header for its day throws once a previous day is
-                            // open.
                             AttendanceMachineGapsPolicy(NotOKAttId, "header", item, Attendanceinfo.Id);
                         }
                         else

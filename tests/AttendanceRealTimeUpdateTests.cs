@@ -74,6 +74,17 @@ namespace AttendanceRealTimeUpdate.Tests
             Assert.Equal(DateTime.Parse("2024-03-06 08:00:00"), header.TimeIN);
             Assert.Null(header.TimeOut);
         }
+
+        [Fact]
+        public void PunchWithoutHeaderChangesNothingOnceAnEarlierDayIsOpen()
+        {
+            AddHeader(7, "2024-03-06", "2024-03-06 08:00:00");
+            int today = AddHeader(7, "2024-03-07");
+
+            Assert.Equal("Record Save Successfully", Punch(7, 0, "2024-03-08 08:00:00", "2024-03-07 08:00:00"));
+
+            Assert.Equal(DateTime.Parse("2024-03-07 08:00:00"), Header(today).TimeIN);
+        }
         #endregion
 
         #region AttendanceMachineGapsPolicy
