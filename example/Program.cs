@@ -18,18 +18,20 @@ namespace AttendanceRealTimeUpdate.Example
             var db = new RealTimeDB();
             db.Database.ExecuteSqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Model", "RealTimeDB.sql")));
 
-            var attendance = new AttendanceRealTimeUpdate();
-            DateTime yesterday = DateTime.Today.AddDays(-1);
-            // Each day's header comes before that day's punches: the newest header is taken as today.
-            AddHeader(db, 7, yesterday);
-            Console.WriteLine(attendance.AttendanceMachine(new List<MachineInfo>
+            using (var attendance = new AttendanceRealTimeUpdate())
             {
-                Punch(7, yesterday.AddHours(8), 0),
-                Punch(7, yesterday.AddHours(12), 0),
-                Punch(7, yesterday.AddHours(13), 0)
-            }));
-            AddHeader(db, 7, DateTime.Today);
-            Console.WriteLine(attendance.AttendanceMachine(new List<MachineInfo> { Punch(7, DateTime.Today.AddHours(8), 1) }));
+                DateTime yesterday = DateTime.Today.AddDays(-1);
+                // Each day's header comes before that day's punches: the newest header is taken as today.
+                AddHeader(db, 7, yesterday);
+                Console.WriteLine(attendance.AttendanceMachine(new List<MachineInfo>
+                {
+                    Punch(7, yesterday.AddHours(8), 0),
+                    Punch(7, yesterday.AddHours(12), 0),
+                    Punch(7, yesterday.AddHours(13), 0)
+                }));
+                AddHeader(db, 7, DateTime.Today);
+                Console.WriteLine(attendance.AttendanceMachine(new List<MachineInfo> { Punch(7, DateTime.Today.AddHours(8), 1) }));
+            }
 
             using (var rows = new RealTimeDB())
             {

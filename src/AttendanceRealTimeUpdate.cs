@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace AttendanceRealTimeUpdate
 {
-    public class AttendanceRealTimeUpdate
+    public class AttendanceRealTimeUpdate : IDisposable
     {
         #region Object Declaration
         RealTimeDB db;
@@ -18,6 +18,10 @@ namespace AttendanceRealTimeUpdate
         ~AttendanceRealTimeUpdate()
         {
             db = null;
+        }
+        public void Dispose()
+        {
+            db.Dispose();
         }
         #endregion
 
