@@ -68,15 +68,15 @@ namespace AttendanceRealTimeUpdate
                     var EmpAttendance = db.Set<civ_EmpAttendance>().FirstOrDefault(x => x.Id == Id);
                     // The date part comes from the header's Created_date, while detail rows below
                     // use their own TimeIn date.
-                    string DateTime = EmpAttendance.Created_date.Value.ToShortDateString() + " 23:59:00";
-                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTime);
+                    string DateTimeOut = EmpAttendance.Created_date.Value.ToShortDateString() + " 23:59:00";
+                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTimeOut);
                     db.SaveChanges();
                 }
                 else
                 {
                     var EmpAttendance = db.Set<civ_EmpAttendanceList>().FirstOrDefault(x => x.Id == Id);
-                    string DateTime = EmpAttendance.TimeIn.Value.ToShortDateString() + " 23:59:00";
-                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTime);
+                    string DateTimeOut = EmpAttendance.TimeIn.Value.ToShortDateString() + " 23:59:00";
+                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTimeOut);
                     db.SaveChanges();
                 }
             }
@@ -85,15 +85,15 @@ namespace AttendanceRealTimeUpdate
                 if (level == "header")
                 {
                     var EmpAttendance = db.Set<civ_EmpAttendance>().FirstOrDefault(x => x.Id == Id);
-                    string DateTime = EmpAttendance.Created_date.Value.ToShortDateString() + " 23:59:00";
-                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTime);
+                    string DateTimeOut = EmpAttendance.Created_date.Value.ToShortDateString() + " 23:59:00";
+                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTimeOut);
                     db.SaveChanges();
                 }
                 else
                 {
                     var EmpAttendance = db.Set<civ_EmpAttendanceList>().FirstOrDefault(x => x.Id == Id);
-                    string DateTime = EmpAttendance.TimeIn.Value.ToShortDateString() + " 23:59:00";
-                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTime);
+                    string DateTimeOut = EmpAttendance.TimeIn.Value.ToShortDateString() + " 23:59:00";
+                    EmpAttendance.TimeOut = Convert.ToDateTime(DateTimeOut);
                     db.SaveChanges();
                 }
 
