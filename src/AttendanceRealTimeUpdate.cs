@@ -176,10 +176,10 @@ namespace AttendanceRealTimeUpdate
                         else
                         {
                             // check 1st !complete attendance and update
-                            int attendacelist = GetNotOKMultiAttTrans(Attendanceinfo.Id);
-                            if (attendacelist > 0)
+                            int NotOKDetailId = GetNotOKMultiAttTrans(Attendanceinfo.Id);
+                            if (NotOKDetailId > 0)
                             {
-                                var ExistingAttendance = db.Set<civ_EmpAttendanceList>().FirstOrDefault(x => x.Id == attendacelist);
+                                var ExistingAttendance = db.Set<civ_EmpAttendanceList>().FirstOrDefault(x => x.Id == NotOKDetailId);
                                 ExistingAttendance.TimeOut = created_date;
                                 db.SaveChanges();
                             }
@@ -271,7 +271,7 @@ namespace AttendanceRealTimeUpdate
                 TotalHours = TotalHours + ((TimeSpan)(civAttend.TimeOut - civAttend.TimeIN)).TotalHours;
             }
 
-            // Get next Traaction
+            // Get next transaction
             var civ_EmpAttendanceList = db.civ_EmpAttendanceList.Where(x => x.EmpAttdIDFk == AttendanceId && x.TimeOut != null).ToList();
 
             foreach (var empAttend in civ_EmpAttendanceList)
